@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace Assets.Scripts
+{
+    /// <summary>
+    /// Has no behaviour of its own; Start and Update are empty.
+    /// </summary>
+    public class BtnSignUp : MonoBehaviour
+    {
+    	// Use this for initialization
+    	void Start ()
+        {
+    		
+    	}
+    	
+    	// Update is called once per frame
+    	void Update ()
+        {
+    		
+    	}
+    }
+}
