@@ -36,6 +36,7 @@ namespace Assets.Scripts
         {
             TextAsset textData = Resources.Load("JSON/AppData") as TextAsset;
             string jsonFile = textData.text;
+            Callback(JSON.Parse(jsonFile), true);
         }
     }
 }

@@ -149,9 +149,9 @@ namespace Assets.Scripts {
 			Debug.Log (PlayerPrefs.GetInt ("UserID") + string.Empty);
 
 			if (!string.IsNullOrEmpty (request.text) && jsonRanking != null) {
-				// Entry 0 is never compared. A match at index i shows place i + 1 out of Count, so
-				// i = 2 of 10 entries gives "Eres 3 de 10".
-				for (int i = 1; i < jsonRanking.Count; i++) {
+				// A match at index i shows place i + 1 out of Count, so i = 2 of 10 entries gives
+				// "Eres 3 de 10".
+				for (int i = 0; i < jsonRanking.Count; i++) {
 					if (int.Parse (jsonRanking [i] ["id_usuarios"] ["id"].Value) == PlayerPrefs.GetInt ("UserID")) {
 						Memoria_Ranking = "Eres " + (i + 1) + " de " + jsonRanking.Count;
 						break;

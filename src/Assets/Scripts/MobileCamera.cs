@@ -100,6 +100,8 @@ namespace Assets.Scripts
 			EmoteController[] emotes = (EmoteController[])FindObjectsOfType (typeof(EmoteController));
 			for (int i = 0; i < emotes.Length; i++) {
 				Rect pos = emotes[i].gameObject.GetComponent<RectTransform>().rect;
+				// The rect is local to the sticker; the canvas is in screen pixels and the photo holds the top rows of the screen.
+				pos.position += (Vector2)emotes[i].transform.localPosition + new Vector2 (Screen.width / 2, SceneManager.Screenshot.height - Screen.height / 2);
 				SceneManager.Screenshot.SetPixels32((int)pos.x, (int)pos.y, (int)pos.width, (int)pos.height , emotes[i].gameObject.GetComponent<Image>().sprite.texture.GetPixels32());
 			}
 		}

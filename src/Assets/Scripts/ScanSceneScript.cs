@@ -11,7 +11,7 @@ namespace Assets.Scripts
     /// Scan screen: a menu button arms cloud recognition for one mini-game, and a recognised target
     /// then opens that game's scene or a linked video.
     /// </summary>
-    public class ScanSceneScript : MonoBehaviour
+    public class ScanSceneScript : MonoBehaviour, ICloudRecoEventHandler
     {
 
         /// <summary>
@@ -51,6 +51,15 @@ namespace Assets.Scripts
 
             // Scanning starts off and is switched on only by a game option click.
             CloudScanner.CloudRecoEnabled = false;
+            CloudScanner.RegisterEventHandler(this);
+        }
+
+        /// <summary>
+        /// Vuforia hands each cloud search result here; the found target's name goes to ShowGame.
+        /// </summary>
+        public void OnNewSearchResult(TargetFinder.TargetSearchResult targetSearchResult)
+        {
+            ShowGame(targetSearchResult.TargetName);
         }
 
         private void Start()

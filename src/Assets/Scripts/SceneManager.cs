@@ -45,7 +45,7 @@ namespace Assets.Scripts
 		public static JSONNode AppData;
 		public static List<Tween> Tweenings;
 		public int UserID;
-		public string debugger = "" + instance.UserID + " ";
+		public string debugger = "";
 		public static int UserTriviaPoints;
 		public static Texture2D Screenshot;
 
@@ -148,10 +148,7 @@ namespace Assets.Scripts
 		private void LoadAppData (bool local)
 		{
 			this.jsonStatus = DataPhase.Loading;
-			if (local) {
-			} else {
-				StartCoroutine (JSONParser.ExternalLoadCoroutine ("http://backend.example/app/Json/AppData2.json", 
-				                                                  delegate(JSONNode JsonLoaded, bool success) {
+			JSONParser.JsonLoadedCallback onLoaded = delegate(JSONNode JsonLoaded, bool success) {
 					InternetAccess = success;
 					if (success) {
 						AppData = JsonLoaded;
@@ -171,7 +168,11 @@ namespace Assets.Scripts
 					} else {
 						StartCoroutine (GotoLevel (2));
 					}
-				}));
+				};
+			if (local) {
+				JSONParser.LocalLoadCoroutine (onLoaded);
+			} else {
+				StartCoroutine (JSONParser.ExternalLoadCoroutine ("http://backend.example/app/Json/AppData2.json", onLoaded));
 			}
 		}
 
