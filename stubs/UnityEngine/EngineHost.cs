@@ -61,7 +61,7 @@ namespace UnityEngine
         public static GameObject Prefab(string name, params Type[] components) { return new GameObject(name, true, components); }
 
         public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }
-        public static void RunFor(float seconds) { Frames((int)Math.Ceiling(seconds / (FrameTime * Time.timeScale) - 0.001)); }
+        public static void RunFor(float seconds) { Frames((int)Math.Ceiling(seconds / FrameTime - 0.001)); }
 
         public static void Frame()
         {
