@@ -67,14 +67,14 @@ namespace Assets.Scripts
             {
                 if (puzzleController.slidingPuzzle.Solved == true)
                 {
-                    MayorNivel();
-                    Puntaje = Puntaje + (Nivel * 50);
+                    Puntaje = Puntaje + ((Nivel + 1) * 50);
 
                     //AGREGANDO PUNTOS A LA VARIABLE DE PUNTAJE 
-                    pointsAcumulated += (Nivel * 50);
+                    pointsAcumulated += ((Nivel + 1) * 50);
 
                     txtPoints.text = "Puntaje: " + Puntaje;
                     timeElapsed = 0;
+                    MayorNivel();
                 }
                 else
                 {
