@@ -40,7 +40,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject g in objects) foreach (Transform t in g.transform.Hierarchy()) { t.destroyed = true; t.gameObject.destroyed = true; }
+            foreach (GameObject g in objects) foreach (Transform t in g.transform.Hierarchy()) { t.gameObject.destroyed = true; foreach (Component c in t.gameObject.components) c.destroyed = true; }
             objects.Clear(); toDestroy.Clear(); routines.Clear(); Log.Clear(); Activities.Clear();
             pendingLevel = -1; frameCount = 0; mouseUp = false;
             LevelBuilder = null; Network = null;
