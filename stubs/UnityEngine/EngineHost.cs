@@ -211,26 +211,22 @@ namespace UnityEngine
         internal static Object Clone(Object original)
         {
             if (!(original is GameObject source)) throw new NotSupportedException("Instantiate takes a GameObject here");
-            Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             List<GameObject> made = new List<GameObject>();
-            GameObject copy = Copy(source, null, map, made);
+            GameObject copy = Copy(source, null, made);
             copy.name = source.name + "(Clone)";
             copy.transform.localPosition = source.transform.position;
-            foreach (Component c in map.Values.OfType<Component>()) Remap(c, map);
             foreach (GameObject g in made)
                 if (g.activeInHierarchy) foreach (Component c in g.components.ToList()) Activate(c);
             return copy;
         }
 
-        private static GameObject Copy(GameObject source, Transform parent, Dictionary<Object, Object> map, List<GameObject> made)
+        private static GameObject Copy(GameObject source, Transform parent, List<GameObject> made)
         {
             GameObject copy = new GameObject(source.name, false, new Type[0]) { tag = source.tag, active = source.active };
             made.Add(copy);
-            map[source] = copy;
             RectTransform from = (RectTransform)source.transform, to = (RectTransform)copy.transform;
             to.localPosition = from.localPosition; to.localScale = from.localScale; to.localEulerAngles = from.localEulerAngles;
             to.sizeDelta = from.sizeDelta; to.pivot = from.pivot;
-            map[from] = to;
             if (parent != null) copy.transform.SetParent(parent, false);
             foreach (Component c in source.components.Skip(1))
             {
@@ -239,28 +235,9 @@ namespace UnityEngine
                 if (k is Behaviour b) { b.awoken = false; b.started = false; }
                 if (k is UI.Button button) button.onClick = new UI.Button.ButtonClickedEvent();
                 copy.components.Add(k);
-                map[c] = k;
             }
-            foreach (Transform child in source.transform.children) Copy(child.gameObject, copy.transform, map, made);
+            foreach (Transform child in source.transform.children) Copy(child.gameObject, copy.transform, made);
             return copy;
-        }
-
-        private static void Remap(Component c, Dictionary<Object, Object> map)
-        {
-            if (c is Transform) return;
-            for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    object v = f.GetValue(c);
-                    if (v is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(c, mapped);
-                    else if (v is Array a)
-                    {
-                        Array own = (Array)a.Clone();
-                        for (int i = 0; i < own.Length; i++)
-                            if (own.GetValue(i) is Object e && map.TryGetValue(e, out Object m)) own.SetValue(m, i);
-                        f.SetValue(c, own);
-                    }
-                }
         }
     }
 }
