@@ -233,7 +233,8 @@ public class MemoryGame : MonoBehaviour
 	public void EnableCards ()
 	{
 		foreach (GameObject obj in cards) {
-			obj.GetComponent<Button> ().interactable = true;
+			if(obj.GetComponent<CardScript>().phase == CardScript.CardPhase.back)
+				obj.GetComponent<Button> ().interactable = true;
 		}
 	}
 	

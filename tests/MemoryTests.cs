@@ -79,6 +79,17 @@ public class MemoryTests
     }
 
     [Fact]
+    public void MemoryGameMatchedPairStaysLockedAndScoresOnce()
+    {
+        MemoryGame g = Memory(false);
+        CardScript[] pair = Down(g, 0);
+        Flip(pair[0]); Flip(pair[1]); Flip(Down(g)[0]);
+        Assert.All(pair, c => Assert.False(c.GetComponent<Button>().interactable));
+        Flip(pair[0]);
+        Assert.Equal("frontPuntaje: 30", pair[0].phase + g.PointsField.text);
+    }
+
+    [Fact]
     public void MemoryGameClearedByClicksWinsWithTheHelperOnceOnLevelsFourAndFive()
     {
         MemoryGame g = Memory(true);
