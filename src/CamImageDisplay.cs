@@ -66,10 +66,13 @@ public class CamImageDisplay : MonoBehaviour
             WebCamDevice[] devices = WebCamTexture.devices;
             foreach (WebCamDevice camera in devices)
             {
-                // With several front-facing devices, each is started in turn and the last one
-                // stays shown. With none, nothing new is started and the preview stays stopped.
+                // With several front-facing devices, each is started in turn, the one before it is
+                // stopped, and the last one stays shown. With none, nothing new is started and the
+                // preview stays stopped.
                 if (camera.isFrontFacing)
                 {
+                    if (webCamTexture != null)
+                        webCamTexture.Stop();
                     webCamTexture = new WebCamTexture(Screen.width, Screen.height);
                     webCamTexture.deviceName = camera.name;
                     rawImage.texture = webCamTexture;
@@ -166,8 +169,9 @@ public class CamImageDisplay : MonoBehaviour
 
     public void ListenerButtonReturnToMain()
     {
-        // The camera is released before the scene change starts.
-        webCamTexture.Stop();
+        // The camera, if one was opened, is released before the scene change starts.
+        if (webCamTexture != null)
+            webCamTexture.Stop();
         SceneManager.instance.StartCoroutine(SceneManager.instance.GotoLevel(3));
     }
 }

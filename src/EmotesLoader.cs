@@ -40,11 +40,11 @@ public class EmotesLoader : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Width equals n times (child height plus left and right padding) plus (n-1) spacings,
-        // with child height used as width. For 4 sprites at 100, padding 5 and 5, spacing 10, that
-        // gives 4*110+30 = 470.
+        // Width equals n times the child height, plus left and right padding once, plus (n-1)
+        // spacings, with child height used as width. For 4 sprites at 100, padding 5 and 5,
+        // spacing 10, that gives 4*100+10+30 = 440.
         GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,
-            ((_childSize + GetComponent<HorizontalLayoutGroup>().padding.right + GetComponent<HorizontalLayoutGroup>().padding.left) * Emotes.Length)
+            (_childSize * Emotes.Length) + GetComponent<HorizontalLayoutGroup>().padding.right + GetComponent<HorizontalLayoutGroup>().padding.left
             + (GetComponent<HorizontalLayoutGroup>().spacing * (Emotes.Length - 1)));
     }
 }

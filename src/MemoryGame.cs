@@ -275,11 +275,11 @@ public class MemoryGame : MonoBehaviour
 		userPointsData.AddField ("juego", GLOBAL_CODE);
 		WWW request = new WWW ("http://ranking-server.example/ws/ranking.php", userPointsData);
 		yield return request;
-		// The server answers "0" when the user has no stored total; the local value is kept in
-		// that case.
-		if (request.text != "0") {
+		// The server answers "0" when the user has no stored total, and nothing when the request
+		// fails; the local value is kept in those cases, else the stored total is added to it.
+		if (!string.IsNullOrEmpty (request.text) && request.text != "0") {
 			JSONNode pointsJson = JSON.Parse(request.text);
-			pointsAcumulated = int.Parse (pointsJson["puntaje"].Value);
+			pointsAcumulated += int.Parse (pointsJson["puntaje"].Value);
 		}
 		Debug.Log ("POINTS LAODED " + pointsAcumulated);
 	}
@@ -349,7 +349,7 @@ public class MemoryGame : MonoBehaviour
 					card.transform.SetParent(CardsPanel.transform);
 					// Each pass takes one sibling slot from numbers and removes it, so the pair
 					// cards land in shuffled positions and no slot is handed out twice.
-					int random = UnityEngine.Random.Range(0,numbers.Count-1);
+					int random = UnityEngine.Random.Range(0,numbers.Count);
 					card.transform.SetSiblingIndex( numbers[random]);
 					numbers.Remove(numbers[random]);
 					card.transform.localScale = Vector3.one;
@@ -385,7 +385,7 @@ public class MemoryGame : MonoBehaviour
 				for (int j = 0; j < 2; j++) {
 					GameObject card =Instantiate (cardPrefab);
 					card.transform.SetParent(CardsPanel.transform);
-					int random = UnityEngine.Random.Range(0,numbers.Count-1);
+					int random = UnityEngine.Random.Range(0,numbers.Count);
 					card.transform.SetSiblingIndex( numbers[random]);
 					numbers.Remove(numbers[random]);
 					card.transform.localScale = Vector3.one;
@@ -421,7 +421,7 @@ public class MemoryGame : MonoBehaviour
 				for (int j = 0; j < 2; j++) {
 					GameObject card =Instantiate (cardPrefab);
 					card.transform.SetParent(CardsPanel.transform);
-					int random = UnityEngine.Random.Range(0,numbers.Count-1);
+					int random = UnityEngine.Random.Range(0,numbers.Count);
 					card.transform.SetSiblingIndex( numbers[random]);
 					numbers.Remove(numbers[random]);
 					card.transform.localScale = Vector3.one;
@@ -459,7 +459,7 @@ public class MemoryGame : MonoBehaviour
 				for (int j = 0; j < 2; j++) {
 					GameObject card =Instantiate (cardPrefab);
 					card.transform.SetParent(CardsPanel.transform);
-					int random = UnityEngine.Random.Range(0,numbers.Count-1);
+					int random = UnityEngine.Random.Range(0,numbers.Count);
 					card.transform.SetSiblingIndex( numbers[random]);
 					numbers.Remove(numbers[random]);
 					card.transform.localScale = Vector3.one;
@@ -508,7 +508,7 @@ public class MemoryGame : MonoBehaviour
 				for (int j = 0; j < 2; j++) {
 					GameObject card =Instantiate (cardPrefab);
 					card.transform.SetParent(CardsPanel.transform);
-					int random = UnityEngine.Random.Range(0,numbers.Count-1);
+					int random = UnityEngine.Random.Range(0,numbers.Count);
 					card.transform.SetSiblingIndex( numbers[random]);
 					numbers.Remove(numbers[random]);
 					card.transform.localScale = Vector3.one;

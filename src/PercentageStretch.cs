@@ -51,8 +51,8 @@ public class PercentageStretch : MonoBehaviour
         
         GetComponent<AspectRatioFitter>().enabled = PreserveAspect;
         
-        // A square screen counts as portrait. The portrait branch never disables the fitter, so a
-        // zero PortraitAspect keeps the last ratio set.
+        // A square screen counts as portrait. A zero aspect for the screen's shape disables the
+        // fitter.
         if(Screen.width > Screen.height)
         {
             //Landscape
@@ -74,6 +74,7 @@ public class PercentageStretch : MonoBehaviour
                 GetComponent<AspectRatioFitter>().aspectRatio = PortraitAspect;
             }else
             {
+                GetComponent<AspectRatioFitter>().enabled = false;
             }
            
         }

@@ -28,7 +28,7 @@ public class CameraTests
     public void PortraitScreenPreviewsFramesCapturesAndShares()
     {
         Start(false);
-        var c = Script<CamImageDisplay>("Cam", d =>
+        Action<CamImageDisplay> scene = d =>
         {
             d.rawImage = Obj<RawImage>("Raw");
             d.console = Obj<Text>("Log");
@@ -36,7 +36,8 @@ public class CameraTests
             foreach (var f in typeof(CamImageDisplay).GetFields().Where(f => f.FieldType == typeof(RectTransform)))
                 f.SetValue(d, Obj<RectTransform>(f.Name));
             d.Btn_Back.position = new Vector3(60, 100);
-        });
+        };
+        var c = Script("Cam", scene);
         Sprite[] v = Pics(3), h = Pics(3);
         var img = Obj<Image>("Frame");
         var frames = Script<PictureFrameDisplay>("Frames", p => { p.ImgFrame = img; p.vFramesSprites = v; p.hFramesSprites = h; });
@@ -72,8 +73,8 @@ public class CameraTests
         SceneManager.Screenshot = null;
         SceneManager.instance.OnBtnShareClick();
         var files = Activities.Select(a => a.action + " " + a.type + " " + a.extras.Values.Single()).ToArray();
-        True(files.All(f => f.StartsWith("android.intent.action.SEND image/jpeg file://") && File.Exists(f.Split("//")[1])));
-        Equal(".jpeg .png " + Application.persistentDataPath, string.Join(" ", files.Select(Path.GetExtension)) + " " + Path.GetDirectoryName(files[1].Split("//")[1]));
+        True(files.All(f => f.StartsWith("android.intent.action.SEND image/") && File.Exists(f.Split("//")[1])));
+        Equal("image/jpeg.jpeg image/png.png " + Application.persistentDataPath, string.Join(" ", files.Select(f => f.Split(' ')[1] + Path.GetExtension(f))) + " " + Path.GetDirectoryName(files[1].Split("//")[1]));
 
         c.ListenerButtonTakeAnotherPic();
         True(All(true, bar) && All(false, shot));
@@ -84,6 +85,14 @@ public class CameraTests
         c.ListenerButtonReturnToMain();
         Frame();
         Equal("Back False -1,-1 3", Preview(c) + " " + Application.loadedLevel);
+        // No front camera: nothing is previewed, and Back still returns.
+        Start(false);
+        Cameras.RemoveAt(1);
+        c = Script("Cam", scene);
+        Frame();
+        c.ListenerButtonReturnToMain();
+        Frame();
+        Equal(3, Application.loadedLevel);
     }
 
     [Fact]
@@ -116,7 +125,7 @@ public class CameraTests
         var button = Prefab("Btn", typeof(Image), typeof(Button), typeof(EmoteGenerator));
         button.GetComponent<EmoteGenerator>().clone = sticker;
         ((RectTransform)button.transform).sizeDelta = new Vector2(80, 80);
-        var pics = Pics(3, 80);
+        var pics = Pics(3, 40);
         var palette = Script<EmotesLoader>("Palette", l =>
         {
             l.Emotes = pics;
@@ -127,7 +136,7 @@ public class CameraTests
         }, bg.gameObject).transform;
         Frame();
         Equal(pics, palette.Cast<Transform>().Select(t => t.GetComponent<Image>().sprite));
-        Equal(290, ((RectTransform)palette).rect.width);
+        Equal(270, ((RectTransform)palette).rect.width);
 
         var b = palette.GetChild(0);
         Drag(b.gameObject, new Vector2(360, 640), new Vector2(460, 1000));
@@ -167,6 +176,12 @@ public class CameraTests
         // The photo holds screen rows 560 and up: the sticker at screen (260, 900) is at (260, 340).
         True(shot.GetPixels(220, 300, 80, 80).All(p => p.r == 1));
         Equal("android.intent.action.VIEW image/*", Activities.Select(a => a.action + " " + a.type).Single());
+        // Only a back camera: the plane keeps its size and the photo is taken.
+        Cameras.RemoveAt(1);
+        var back = Script<MobileCamera>("Back", c => c.cameraPlane = Obj("Plane", null, typeof(MeshRenderer)));
+        Frame();
+        back.TakeScreenshot();
+        DoesNotContain(Log, l => l.StartsWith("NullReference"));
         Cameras.Clear();
         m.TakeScreenshot();
         Equal((720, 1280), (SceneManager.Screenshot.width, SceneManager.Screenshot.height));
@@ -188,7 +203,9 @@ public class CameraTests
         Start(false);
         var ar = Obj("ARCamera", null, typeof(Camera), typeof(Vuforia.VuforiaBehaviour));
         ar.tag = "MainCamera";
-        var p = Pics(2);
+        // The first frame is opaque on its left half only.
+        var p = new[] { Picture(2, 1, new Color(1, 1, 1, 0)), Picture(2, 2, Color.white) };
+        p[0].texture.SetPixels32(0, 0, 1, 1, new[] { new Color32(255, 255, 255, 255) });
         string[] names = { "TakeScreenshotButton", "ShareButton", "NextPortrait", "PrevPortrait", "Return", "Again", "FrameWork", "ScreenshotDisplay" };
         var m = Script<MobileCameraController>("AR", c =>
         {
@@ -215,9 +232,10 @@ public class CameraTests
         Frame();
         var shot = SceneManager.Screenshot;
         Equal((360, 1280, shot, true, false), (shot.width, shot.height, display.sprite.texture, display.enabled, frame.enabled));
-        True(shot.GetPixels32().All(c => c.g == 255) && All(true, parts.Skip(1).Take(5).ToArray()));
+        Equal((255, 0), (shot.GetPixels32()[0].g, shot.GetPixels32()[359].g));
+        True(All(true, parts.Skip(1).Take(5).ToArray()));
         m.OnAgainClick();
-        True(frame.enabled && !display.enabled);
+        True(frame.enabled && !display.enabled && All(true, parts[0]));
         m.ReturnToMenu();
         Frame();
         Equal(3, Application.loadedLevel);

@@ -48,10 +48,10 @@ public class LayoutTests
         SceneManager manager = Scene.Start(true);
         ContentLoader loader = Scene.Script<ContentLoader>("Content", c =>
         {
-            c.gameObject.AddComponent<HorizontalLayoutGroup>();
+            c.gameObject.AddComponent<HorizontalLayoutGroup>().spacing = 10;
             c.SliderBanner = EngineHost.Prefab("SliderBanner", typeof(Image), typeof(LayoutElement));
         }, Scene.Obj("Viewport", Box("ScrollView", 720, 400)));
-        Assert.True(Size(loader).x == 1440 && Time.timeScale == 0);
+        Assert.True(Size(loader).x == 1450 && Time.timeScale == 0);
         EngineHost.Frames(2);
         Assert.Equal(2, loader.transform.childCount);
         foreach (Transform banner in loader.transform)

@@ -77,11 +77,13 @@ public class ScanTests
     {
         Start(true);
         Scene.Player("Luis", 80);
+        Scene.Player("Eva", 70);
+        Scene.Player("Leo", 60);
         PlayerPrefs.SetInt("UserID", Scene.Player("Ana", 50));
         ScanSceneScript scan = Open(3);
-        Assert.Equal(new[] { "Luis", "Ana", "" }, scan.rankingNames.Select(t => t.text));
-        Assert.Equal(new[] { "80", "50", "" }, scan.rankingScores.Select(t => t.text));
-        Assert.Equal("Tu puesto es 2 de 2", scan.rankingText.text);
+        Assert.Equal(new[] { "Luis", "Eva", "Leo" }, scan.rankingNames.Select(t => t.text));
+        Assert.Equal(new[] { "80", "70", "60" }, scan.rankingScores.Select(t => t.text));
+        Assert.Equal("Tu puesto es 4 de 4", scan.rankingText.text);
         Assert.True(GameObject.Find("Video").GetComponent<Button>().interactable);
         scan.ShowPanel();
         Assert.True(scan.rankingPanel.activeSelf);

@@ -52,12 +52,25 @@ public class SignUpTests
         Assert.Equal(1, Application.loadedLevel);
     }
 
+    /// <summary>The server answers sign-ups only over https.</summary>
+    private static void HttpsOnly()
+    {
+        var net = EngineHost.Network;
+        EngineHost.Network = (url, form) => url.StartsWith("https:") ? net(url, form) : null;
+    }
+
     private static Dictionary<string, string> FacebookSignUp(string name)
     {
         SceneManager manager = Scene.Start(true);
+        HttpsOnly();
         FB.Profile = new Dictionary<string, string> { { "id", "fb42" }, { "name", name }, { "email", "ana@mail.example" } };
         FBLoginButton login = Scene.Script<FBLoginButton>("FBLogin", b => { });
         login.GetComponent<Button>().onClick.AddListener(login.LoginToFacebook);
+        // A cancelled login registers no one and stays on sign-up.
+        FB.CancelNextLogin = true;
+        EngineHost.Click(login.gameObject);
+        EngineHost.Frame();
+        Assert.True(Application.loadedLevel == 1 && GameServer.Users.Count == 0);
         EngineHost.Click(login.gameObject);
         EngineHost.Frame();
         Assert.Equal(2, Application.loadedLevel);
@@ -83,6 +96,7 @@ public class SignUpTests
     {
         SceneManager manager = Scene.Start(true);
         Scene.Player("Someone", 5);
+        HttpsOnly();
         WWWForm form = new WWWForm();
         form.AddField("op", "add");
         form.AddField("nombres", "Luis");
@@ -92,6 +106,12 @@ public class SignUpTests
         Assert.Equal(2, manager.UserID);
         Assert.Equal(2, PlayerPrefs.GetInt("UserID"));
         Assert.Equal(2, Application.loadedLevel);
+        // A failed request leaves the stored id as it was.
+        EngineHost.Network = null;
+        manager.SendSignUpData(form);
+        EngineHost.Frame();
+        Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("FormatException"));
+        Assert.Equal(2, manager.UserID);
     }
 
     [Fact]

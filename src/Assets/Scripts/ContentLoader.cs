@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using SimpleJSON;
 using UnityEngine.UI;
+using System.Collections.Generic;
 
 namespace Assets.Scripts
 {
@@ -15,15 +16,16 @@ namespace Assets.Scripts
 
         private JSONNode SliderData;
         private float referenceWidth;
+        private List<int> loadedIndexes = new List<int>();
         private void Awake()
         {
             SliderData = SceneManager.AppData["Sliders"];
             referenceWidth = transform.parent.parent.GetComponent<RectTransform>().rect.width;
             Debug.Log(referenceWidth);
-            // Width is count times the viewport width minus spacing between items, e.g. 3 slides
-            // at 400 with spacing 10 gives 1200 - 20 = 1180.
+            // Width is count times the viewport width plus spacing between items, e.g. 3 slides
+            // at 400 with spacing 10 gives 1200 + 20 = 1220.
             GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (SliderData.Count * referenceWidth)
-                - ((SliderData.Count - 1) * GetComponent<HorizontalLayoutGroup>().spacing));
+                + ((SliderData.Count - 1) * GetComponent<HorizontalLayoutGroup>().spacing));
             Debug.Log(GetComponent<RectTransform>().rect.width);
             // Time stays frozen until the last banner is loaded.
             Time.timeScale = 0;
@@ -34,8 +36,8 @@ namespace Assets.Scripts
         }
 
         /// <summary>
-        /// Downloads are concurrent, so banners may finish out of order; SetSiblingIndex(index)
-        /// puts each back in its data position.
+        /// Downloads are concurrent, so banners may finish out of order; each goes after the loaded
+        /// banners of lower index, so the final order is the data order.
         /// </summary>
         IEnumerator LoadSlider(int index, string url)
         {
@@ -53,7 +55,9 @@ namespace Assets.Scripts
             newBanner.transform.localScale = Vector3.one;
             // Each banner is at least one viewport wide, so one slide fills the view.
             newBanner.GetComponent<LayoutElement>().minWidth = transform.parent.parent.GetComponent<RectTransform>().rect.width;
-            newBanner.transform.SetSiblingIndex(index);
+            loadedIndexes.Add(index);
+            loadedIndexes.Sort();
+            newBanner.transform.SetSiblingIndex(loadedIndexes.IndexOf(index));
             newBanner.transform.localPosition = new Vector3(newBanner.transform.localPosition.x, newBanner.transform.localPosition.y, 0);
             // Time is released when the highest index finishes, not when all downloads finish; an
             // earlier slow banner can still arrive afterwards.

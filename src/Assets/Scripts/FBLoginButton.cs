@@ -31,11 +31,15 @@ namespace Assets.Scripts
         /// </summary>
         public void LoginToFacebook()
         {
-            // The API call runs whatever the login result, including a cancelled login.
+            // A cancelled or failed login, or a failed API call, registers no one and stays here.
             FB.Login("user_birthday, user_about_me, email, public_profile", result =>
             {
+                if (result.Error != null || !FB.IsLoggedIn)
+                    return;
                 FB.API("/me?fields=id,name,email", HttpMethod.GET, resultAPI =>
                 {
+                    if (resultAPI.Error != null)
+                        return;
                     WWWForm form = new WWWForm();
                     JSONNode jsonResponse = JSON.Parse(resultAPI.Text);
                     // Only the first two space-separated words are used; extra name parts are

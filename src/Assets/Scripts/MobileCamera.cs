@@ -82,7 +82,7 @@ namespace Assets.Scripts
 			Texture2D screenShot = new Texture2D(Screen.width, (int)(Screen.height * cameraPlane.transform.localScale.y/2), TextureFormat.RGB24, false);
 			Camera.main.Render();
 			RenderTexture.active = rt;
-			screenShot.ReadPixels (new Rect (0,  (Screen.height - (int)(Screen.height * cameraPlane.transform.localScale.y/2)), Screen.width, Screen.height), 0, 0);
+			screenShot.ReadPixels (new Rect (0,  (Screen.height - (int)(Screen.height * cameraPlane.transform.localScale.y/2)), Screen.width, (int)(Screen.height * cameraPlane.transform.localScale.y/2)), 0, 0);
 			screenShot.Apply ();
 			
 			Camera.main.targetTexture = null;
@@ -102,7 +102,12 @@ namespace Assets.Scripts
 				Rect pos = emotes[i].gameObject.GetComponent<RectTransform>().rect;
 				// The rect is local to the sticker; the canvas is in screen pixels and the photo holds the top rows of the screen.
 				pos.position += (Vector2)emotes[i].transform.localPosition + new Vector2 (Screen.width / 2, SceneManager.Screenshot.height - Screen.height / 2);
-				SceneManager.Screenshot.SetPixels32((int)pos.x, (int)pos.y, (int)pos.width, (int)pos.height , emotes[i].gameObject.GetComponent<Image>().sprite.texture.GetPixels32());
+				// The sticker's picture is scaled to the sticker's size, so its pixels fill that block.
+				Texture2D sticker = new Texture2D (emotes[i].gameObject.GetComponent<Image>().sprite.texture.width, emotes[i].gameObject.GetComponent<Image>().sprite.texture.height);
+				sticker.SetPixels (emotes[i].gameObject.GetComponent<Image>().sprite.texture.GetPixels ());
+				TextureScale.Point (sticker, (int)pos.width, (int)pos.height);
+				SceneManager.Screenshot.SetPixels32((int)pos.x, (int)pos.y, (int)pos.width, (int)pos.height , sticker.GetPixels32());
+				Destroy (sticker);
 			}
 		}
 
@@ -112,7 +117,7 @@ namespace Assets.Scripts
 
 		void showScreenshot ()
 		{
-			if (SceneManager.Screenshot != null) {
+			if (SceneManager.Screenshot != null && cameraTexture != null) {
 				cameraTexture.Stop ();
 				Debug.Log ("asdasd");
 			}
@@ -120,7 +125,8 @@ namespace Assets.Scripts
 
 		void setPlaneSize ()
 		{
-			Vector3 newScale = new Vector3 ((Camera.main.aspect * Camera.main.orthographicSize * 2) * cameraTexture.width / cameraTexture.height, 
+			// Without a front camera there is no picture to fit, so the plane keeps its scale.
+			Vector3 newScale = cameraTexture == null ? cameraPlane.transform.localScale : new Vector3 ((Camera.main.aspect * Camera.main.orthographicSize * 2) * cameraTexture.width / cameraTexture.height, 
 			                               (Camera.main.aspect * Camera.main.orthographicSize * 2), 
 			                               1);
 

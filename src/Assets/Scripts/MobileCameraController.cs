@@ -110,6 +110,7 @@ namespace Assets.Scripts
 
 		public void OnAgainClick (){
 			HideScreenshot ();
+			takeScreenshotButton.SetActive (true);
 		}
 
 		
@@ -133,8 +134,13 @@ namespace Assets.Scripts
 				screenshotTaked2NotUsed.SetPixels (frameWork.GetComponent<Image> ().sprite.texture.GetPixels ());
 				screenshotTaked2NotUsed.Apply ();
 				TextureScale.Point (screenshotTaked2NotUsed, screenshotTaked.width, screenshotTaked.height);
-				screenshotTaked.SetPixels (screenshotTaked2NotUsed.GetPixels ());
+				// The frame goes over the photo: where the frame is transparent the photo shows.
+				Color[] photo = screenshotTaked.GetPixels (), framePixels = screenshotTaked2NotUsed.GetPixels ();
+				for (int i = 0; i < photo.Length; i++)
+					photo[i] = Color.Lerp (photo[i], framePixels[i], framePixels[i].a);
+				screenshotTaked.SetPixels (photo);
 				screenshotTaked.Apply ();
+				Destroy (screenshotTaked2NotUsed);
 
 				SceneManager.Screenshot = screenshotTaked;
 				ShowScreenshot ();

@@ -251,12 +251,15 @@ namespace Assets.Scripts
             // An empty body or "0" is treated as no ranking.
             if (request.text != string.Empty && request.text != null && request.text != "0")
             {
-                // Rows are indexed straight into rankingNames and rankingScores, so the server
-                // must return no more entries than those arrays hold.
+                // Rows fill rankingNames and rankingScores while they last; later entries only
+                // count for the player's place.
                 for (int i = 0; i < jsonRanking.Count; i++)
                 {
-                    rankingNames[i].text = jsonRanking[i]["id_usuarios"]["nombres"].Value;
-                    rankingScores[i].text = jsonRanking[i]["puntaje"].Value;
+                    if (i < rankingNames.Length)
+                    {
+                        rankingNames[i].text = jsonRanking[i]["id_usuarios"]["nombres"].Value;
+                        rankingScores[i].text = jsonRanking[i]["puntaje"].Value;
+                    }
                     // UserID defaults to 0 when it was never stored; the Parse throws if the id is
                     // not numeric.
                     if (int.Parse(jsonRanking[i]["id_usuarios"]["id"].Value) == PlayerPrefs.GetInt("UserID"))

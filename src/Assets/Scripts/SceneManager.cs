@@ -75,8 +75,11 @@ namespace Assets.Scripts
 
 		public IEnumerator sendUserData (WWWForm userData)
 		{
-			WWW request = new WWW ("http://backend.example/app/ws/usuarios.php", userData);       // wait for the response
+			WWW request = new WWW ("https://backend.example/app/ws/usuarios.php", userData);       // wait for the response
 			yield return request;
+			int answeredID;
+			if (!int.TryParse (request.text, out answeredID))
+				yield break;
 			Debug.Log (int.Parse (request.text) + "ID HERERASDASD");
 			UserID = int.Parse (request.text);
 			PlayerPrefs.SetInt ("UserID", int.Parse (request.text));
@@ -85,8 +88,11 @@ namespace Assets.Scripts
 
 		public IEnumerator sendUserFBData (WWWForm userData)
 		{
-			WWW request = new WWW ("http://backend.example/app/ws/usuarios.php", userData);       // wait for the response
+			WWW request = new WWW ("https://backend.example/app/ws/usuarios.php", userData);       // wait for the response
 			yield return request;
+			int answeredID;
+			if (!int.TryParse (request.text, out answeredID))
+				yield break;
 			Debug.Log (request.text + "ID HERERASDASD");
 			UserID = int.Parse (request.text);
 			PlayerPrefs.SetInt ("UserID", UserID);
@@ -113,10 +119,11 @@ namespace Assets.Scripts
 		{
 			DontDestroyOnLoad (this.gameObject);
 
-			if (instance)
+			if (instance) {
 				Destroy (this.gameObject);
-			else
-				instance = this;
+				return;
+			}
+			instance = this;
 
 			this.LoadAppData (LoadLocalJson);
 			Tweenings = new List<Tween> ();
@@ -209,7 +216,7 @@ namespace Assets.Scripts
 
 			WWW request = new WWW ("http://backend.example/app/ws/ranking.php", userPointsData);       // wait for the response
 			yield return request;
-			Debug.Log ("POINTS SENDED");
+			Debug.Log (request.error == null ? "POINTS SENDED" : "POINTS NOT SENT: " + request.error);
 		}
 
 		public void OnBtnShareClick (string path="")
@@ -231,7 +238,7 @@ namespace Assets.Scripts
 					AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
 					AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://"+URIurl);
 					intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
-					intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+					intentObject.Call<AndroidJavaObject>("setType", URIurl.EndsWith (".png") ? "image/png" : "image/jpeg");
 					AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 					AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
 					currentActivity.Call("startActivity", intentObject);

@@ -169,7 +169,7 @@ namespace Assets.Scripts
             if (!string.IsNullOrEmpty(request.text) && request.text != "0")
             {
                 var pointsJson = SimpleJSON.JSON.Parse(request.text);
-                pointsAcumulated = int.Parse(pointsJson["puntaje"].Value);
+                pointsAcumulated += int.Parse(pointsJson["puntaje"].Value);
             }
 
             Debug.Log("POINTS LAODED");
