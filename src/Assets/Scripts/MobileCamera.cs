@@ -103,8 +103,7 @@ namespace Assets.Scripts
 				// The rect is local to the sticker; the canvas is in screen pixels and the photo holds the top rows of the screen.
 				pos.position += (Vector2)emotes[i].transform.localPosition + new Vector2 (Screen.width / 2, SceneManager.Screenshot.height - Screen.height / 2);
 				// The sticker's picture is scaled to the sticker's size, so its pixels fill that block.
-				Texture2D sticker = new Texture2D (emotes[i].gameObject.GetComponent<Image>().sprite.texture.width, emotes[i].gameObject.GetComponent<Image>().sprite.texture.height);
-				sticker.SetPixels (emotes[i].gameObject.GetComponent<Image>().sprite.texture.GetPixels ());
+				Texture2D sticker = CropTexture (emotes[i].gameObject.GetComponent<Image>().sprite.texture, emotes[i].gameObject.GetComponent<Image>().sprite.rect);
 				TextureScale.Point (sticker, (int)pos.width, (int)pos.height);
 				SceneManager.Screenshot.SetPixels32((int)pos.x, (int)pos.y, (int)pos.width, (int)pos.height , sticker.GetPixels32());
 				Destroy (sticker);
