@@ -130,17 +130,17 @@ namespace Assets.Scripts
 				RenderTexture.active = null;
 
 
-				Texture2D screenshotTaked2NotUsed = new Texture2D (frameWork.GetComponent<Image> ().sprite.texture.width, frameWork.GetComponent<Image> ().sprite.texture.height, TextureFormat.ARGB32, false);
-				screenshotTaked2NotUsed.SetPixels (frameWork.GetComponent<Image> ().sprite.texture.GetPixels ());
-				screenshotTaked2NotUsed.Apply ();
-				TextureScale.Point (screenshotTaked2NotUsed, screenshotTaked.width, screenshotTaked.height);
+				Texture2D frameTexture = new Texture2D (frameWork.GetComponent<Image> ().sprite.texture.width, frameWork.GetComponent<Image> ().sprite.texture.height, TextureFormat.ARGB32, false);
+				frameTexture.SetPixels (frameWork.GetComponent<Image> ().sprite.texture.GetPixels ());
+				frameTexture.Apply ();
+				TextureScale.Point (frameTexture, screenshotTaked.width, screenshotTaked.height);
 				// The frame goes over the photo: where the frame is transparent the photo shows.
-				Color[] photo = screenshotTaked.GetPixels (), framePixels = screenshotTaked2NotUsed.GetPixels ();
+				Color[] photo = screenshotTaked.GetPixels (), framePixels = frameTexture.GetPixels ();
 				for (int i = 0; i < photo.Length; i++)
 					photo[i] = Color.Lerp (photo[i], framePixels[i], framePixels[i].a);
 				screenshotTaked.SetPixels (photo);
 				screenshotTaked.Apply ();
-				Destroy (screenshotTaked2NotUsed);
+				Destroy (frameTexture);
 
 				SceneManager.Screenshot = screenshotTaked;
 				ShowScreenshot ();
