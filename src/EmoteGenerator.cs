@@ -23,7 +23,7 @@ public class EmoteGenerator : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
 
     void CreateClone()
     {
-        GameObject newClone = Instantiate(clone) as GameObject;
+        GameObject newClone = Instantiate(clone);
         newClone.name = GetComponent<Image>().sprite.name + "emote";
         newClone.GetComponent<Image>().sprite = GetComponent<Image>().sprite;
         // Setting parent keeps world position, but localPosition is overwritten next and then
@@ -54,7 +54,7 @@ public class EmoteGenerator : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         transform.parent = GameObject.FindGameObjectWithTag("MainCanvas").transform;
         // A copy of the button fills the slot while the original is dragged, so the layout does
         // not shift; it is destroyed on release.
-        actualReposition = Instantiate(reposition) as GameObject;
+        actualReposition = Instantiate(reposition);
         actualReposition.transform.parent = permanentParent;
         actualReposition.transform.SetSiblingIndex(indexInParent);
         actualReposition.GetComponent<RectTransform>().localPosition = permanentPosition;

@@ -19,7 +19,7 @@ public class EmotesLoader : MonoBehaviour
 
         for (int i = 0; i < Emoticons.Length; i++)
         {
-            Emoticons[i] = Instantiate(EmotePrefab) as GameObject;
+            Emoticons[i] = Instantiate(EmotePrefab);
             _sizeReference = Emoticons[i].GetComponent<RectTransform>().rect.height;
             Emoticons[i].GetComponent<Image>().sprite = Emotes[i];
             Emoticons[i].GetComponent<RectTransform>().SetParent(GetComponent<RectTransform>());
