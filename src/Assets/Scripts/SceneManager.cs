@@ -56,7 +56,7 @@ namespace Assets.Scripts
 		{
 			if (index == 3) {
 				Vuforia = GameObject.Find("ARCamera").GetComponent<Vuforia.VuforiaBehaviour>();
-				CloudScanner= GameObject.Find("CloudRecognition").GetComponent<Vuforia.CloudRecoBehaviour>();;
+				CloudScanner= GameObject.Find("CloudRecognition").GetComponent<Vuforia.CloudRecoBehaviour>();
 			}
 		}
 						
@@ -80,9 +80,9 @@ namespace Assets.Scripts
 			int answeredID;
 			if (!int.TryParse (request.text, out answeredID))
 				yield break;
-			Debug.Log (int.Parse (request.text) + "ID HERERASDASD");
-			UserID = int.Parse (request.text);
-			PlayerPrefs.SetInt ("UserID", int.Parse (request.text));
+			Debug.Log (answeredID + "ID HERERASDASD");
+			UserID = answeredID;
+			PlayerPrefs.SetInt ("UserID", answeredID);
 			PlayerPrefs.Save ();
 		}
 
@@ -94,7 +94,7 @@ namespace Assets.Scripts
 			if (!int.TryParse (request.text, out answeredID))
 				yield break;
 			Debug.Log (request.text + "ID HERERASDASD");
-			UserID = int.Parse (request.text);
+			UserID = answeredID;
 			PlayerPrefs.SetInt ("UserID", UserID);
 			PlayerPrefs.Save ();
 		}
