@@ -58,7 +58,7 @@ public class EmoteController : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 
     bool InsideCircunference(float radius, Vector2 value)
     {
-        return (Vector2.Distance(GetComponent<RectTransform>().localPosition, value) < radius ? true : false);
+        return Vector2.Distance(GetComponent<RectTransform>().localPosition, value) < radius;
     }
 
     public void OnDrag(PointerEventData eventData)

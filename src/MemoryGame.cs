@@ -186,8 +186,7 @@ public class MemoryGame : MonoBehaviour
 	public void EvaluatePair ()
 	{
 		// Requires at least two selected cards; only the first two are compared.
-		bool correctPair = false;
-		correctPair = SelectedCards [0].cardID == SelectedCards [1].cardID;
+		bool correctPair = SelectedCards [0].cardID == SelectedCards [1].cardID;
 		
 		CardScript pair1 = SelectedCards [0];
 		CardScript pair2 = SelectedCards [1];
@@ -308,8 +307,7 @@ public class MemoryGame : MonoBehaviour
 		if (string.IsNullOrEmpty (memoryRank)) {
 			memoryRank = "Aun no estas en el ranking de este juego";
 		}
-		SceneManager sm= SceneManager.instance;
-		sm.debugger += request.text + "--Succesfull";
+		SceneManager.instance.debugger += request.text + "--Succesfull";
 	}	
 	
 	public void InitLevel ()
