@@ -14,8 +14,6 @@ public class CameraTests
 {
     static bool All(bool on, params Component[] cs) => cs.All(c => c.gameObject.activeSelf == on);
 
-    static Sprite[] Pics(int n, int size = 2) => Enumerable.Range(0, n).Select(i => Picture(size, size, Color.white)).ToArray();
-
     static string At(Vector3 v) => Math.Round(v.x) + "," + Math.Round(v.y);
 
     static string Preview(CamImageDisplay c)

@@ -23,8 +23,8 @@ public class MemoryTests
         GameObject End() { GameObject p = Scene.Obj("Bg", c); Scene.Obj<Text>("CurrentPoints", p); Scene.Obj<Text>("CurrentRank", p); return p; }
         MemoryGame g = Scene.Script<MemoryGame>("Game", m =>
         {
-            m.cardPrefab = card; m.CardsBack = Pics(1)[0];
-            m.CardImages = Pics(6);
+            m.cardPrefab = card; m.CardsBack = Scene.Pics(1)[0];
+            m.CardImages = Scene.Pics(6);
             m.CardsPanel = Scene.Obj("P", c, typeof(GridLayoutGroup));
             m.PointsField = T(c); m.TimeField = T(c); m.LevelField = T(c);
             m.ComodinButton = Scene.Obj<Button>("Comodin", c); m.bgWin = End(); m.bgLose = End();
@@ -45,8 +45,6 @@ public class MemoryTests
     static int Sent() => GameServer.Points[System.Tuple.Create(2, "GLB")];
 
     static Text T(GameObject c) => Scene.Obj<Text>("T", c);
-
-    static Sprite[] Pics(int n) => Enumerable.Range(0, n).Select(i => Scene.Picture(1, 1, Color.white)).ToArray();
 
     [Fact]
     public void MemoryGameDealsEachLevelFaceDownInShuffledPlaces()
@@ -122,7 +120,7 @@ public class MemoryTests
     {
         GameObject c = Start(online), stars = Scene.Obj("Stars", c);
         GameObject[] cards = Enumerable.Range(0, 6).Select(i => Scene.Obj("F", c)).ToArray();
-        Sprite[] pics = Pics(3);
+        Sprite[] pics = Scene.Pics(3);
         for (int i = 0; i < 6; i++) Scene.Obj("Anverso", cards[i], typeof(Image), typeof(AnversoController)).GetComponent<Image>().sprite = pics[i / 2];
         GameObject Off() { GameObject g = Scene.Obj("Bg", c); g.SetActive(false); return g; }
         app = Scene.Script<AppController>("AppController", a => { a.Fichas = cards; a.Puntaje = T(c); a.Nivel = T(c); a.Tiempo = T(c); a.FondoGanar = Off(); a.FondoPerder = Off(); });

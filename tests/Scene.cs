@@ -52,6 +52,8 @@ public static class Scene
         return Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
     }
 
+    public static Sprite[] Pics(int n, int size = 2) => Enumerable.Range(0, n).Select(i => Picture(size, size, Color.white)).ToArray();
+
     /// <summary>A player registered on the server stand-in with points in the global game.</summary>
     public static int Player(string nombres, int puntaje)
     {
